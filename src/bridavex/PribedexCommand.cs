@@ -1,3 +1,4 @@
+using RGiesecke.DllExport;
 using Pribedex;
 using bridavex.Command;
 using bridavex.Command.Model;

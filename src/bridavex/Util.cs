@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 
@@ -14,13 +15,20 @@ namespace bridavex
 
         public static int StartProcess(string path, string[] args, bool waitForExit = false)
         {
-            int ExitCode = 0;
             var sb = "";
             // Every argument is quoted and followed by a space, so two args give "a" "b" with a
             // trailing space.
             for (int i = 0; i < args.Length; i++)
                 sb += "\"" + EscapeArgument(args[i]) + "\" ";
+            return StartProcess(path, sb, waitForExit);
+        }
 
+        /// <summary>
+        /// Starts path with args as one command line, passed as given.
+        /// </summary>
+        public static int StartProcess(string path, string args, bool waitForExit)
+        {
+            int ExitCode = 0;
             // If the file does not exist nothing starts and 0 is returned, the same as a
             // successful wait.
             if (File.Exists(path))
@@ -33,7 +41,7 @@ namespace bridavex
                     RedirectStandardInput = false,
                     RedirectStandardOutput = false,
                     UseShellExecute = false,
-                    Arguments = sb
+                    Arguments = args
                 };
                 if (waitForExit)
                 {
@@ -58,6 +66,20 @@ namespace bridavex
             // Trailing backslashes are doubled so they do not escape the closing quote added by
             // the caller.
             return Regex.Replace(arg, @"(\\+)$", @"$1$1");
+        }
+
+        /// <summary>
+        /// Reads a date in the form yyyyMMddHHmm (local time); other text gives DateTime.MinValue.
+        /// </summary>
+        public static DateTime StrToDateTime(string str)
+        {
+            DateTime.TryParseExact(str, "yyyyMMddHHmm", CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out DateTime date);
+            return date;
+        }
+
+        public static int StrToInt(string str, int defaultValue)
+        {
+            return int.TryParse(str, out int value) ? value : defaultValue;
         }
 
         public static string ToDateString(DateTime date)

@@ -32,22 +32,28 @@ namespace PribedexRuntimeStub
             Console.WriteLine("stand-in runtime: pipe PribedexRuntimeService3, web API on port " + port);
             while (true)
             {
-                using (var pipe = new NamedPipeServerStream("PribedexRuntimeService3", PipeDirection.InOut, 1))
+                var pipe = new NamedPipeServerStream("PribedexRuntimeService3", PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances);
+                pipe.WaitForConnection();
+                ThreadPool.QueueUserWorkItem(_ => Answer(pipe));
+            }
+        }
+
+        static void Answer(NamedPipeServerStream pipe)
+        {
+            using (pipe)
+            {
+                string reply;
+                try
                 {
-                    pipe.WaitForConnection();
-                    string reply;
-                    try
-                    {
-                        reply = Handle(JObject.Parse(new StreamReader(pipe).ReadLine() ?? "{}")).ToString(Formatting.None);
-                    }
-                    catch (Exception ex)
-                    {
-                        reply = Reply(-1, ex.Message).ToString(Formatting.None);
-                    }
-                    var writer = new StreamWriter(pipe);
-                    writer.Write(reply);
-                    writer.Flush();
+                    reply = Handle(JObject.Parse(new StreamReader(pipe).ReadLine() ?? "{}")).ToString(Formatting.None);
                 }
+                catch (Exception ex)
+                {
+                    reply = Reply(-1, ex.Message).ToString(Formatting.None);
+                }
+                var writer = new StreamWriter(pipe);
+                writer.Write(reply);
+                writer.Flush();
             }
         }
 

@@ -16,6 +16,26 @@ namespace PribedexSdk.Tests
     {
         const string Url = StandInRuntime.ServerUrl;
         const CommandStatus Gate = CommandStatus.PribedexSignatureError;
+        readonly StandInRuntime runtime;
+
+        public PribedexCommandTests(StandInRuntime runtime)
+        {
+            this.runtime = runtime;
+        }
+
+        [Fact]
+        public void PingWithoutRuntimeReturnsFalse()
+        {
+            runtime.Dispose();
+            try
+            {
+                Assert.False(PribedexCommand.Ping());
+            }
+            finally
+            {
+                runtime.Start();
+            }
+        }
 
         [Fact]
         public void PingAndStatusCallsStopAtTheSignatureGate()

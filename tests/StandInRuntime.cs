@@ -17,6 +17,11 @@ namespace PribedexSdk.Tests
 
         public StandInRuntime()
         {
+            Start();
+        }
+
+        public void Start()
+        {
             Assert.Equal(0, Run("start-runtime.sh"));
         }
 

@@ -2,7 +2,10 @@ using bridavex;
 using Pribedex;
 using CommandStatus = bridavex.CommandStatus;
 using System;
+using System.Net;
 using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace PribedexSdk.Tests
@@ -132,6 +135,30 @@ namespace PribedexSdk.Tests
             Assert.Equal(ApiStatus.Failed, WebApi.GetLatestVersion("999", Url).Status);
             Assert.False(WebApi.Ping(StandInRuntime.UnreachableUrl));
             Assert.Equal(ApiStatus.Failed, WebApi.GetLatestVersion("1", StandInRuntime.UnreachableUrl).Status);
+
+            // A page that is not the record fails to parse; its connection must still be freed, or
+            // with two connections per server the third request waits until it times out.
+            const string PageUrl = "http://127.0.0.1:50781";
+            using (var server = new HttpListener())
+            {
+                server.Prefixes.Add(PageUrl + "/");
+                server.Start();
+                Task.Run(() =>
+                {
+                    while (server.IsListening)
+                    {
+                        HttpListenerContext context = server.GetContext();
+                        byte[] body = Encoding.UTF8.GetBytes(context.Request.Url.AbsolutePath.Contains("/1/")
+                            ? "{\"version\":\"1.2.0\"}" : "<html>" + new string(' ', 100000) + "</html>");
+                        context.Response.ContentLength64 = body.Length;
+                        context.Response.OutputStream.Write(body, 0, body.Length);
+                        context.Response.Close();
+                    }
+                });
+                Assert.Equal(ApiStatus.Failed, WebApi.GetLatestVersion("2", PageUrl).Status);
+                Assert.Equal(ApiStatus.Failed, WebApi.GetLatestVersion("2", PageUrl).Status);
+                Assert.Equal(ApiStatus.Succeed, WebApi.GetLatestVersion("1", PageUrl).Status);
+            }
         }
     }
 }

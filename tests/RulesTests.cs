@@ -78,6 +78,23 @@ namespace PribedexSdk.Tests
         }
 
         [Fact]
+        public void ShareMemoryReadsBackOnlyTheLastWrittenText()
+        {
+            string name = Guid.NewGuid().ToString();
+            ShareMemory.Create(name);
+            try
+            {
+                ShareMemory.WriteString(name, "a longer text");
+                ShareMemory.WriteString(name, "short");
+                Assert.Equal("short", ShareMemory.ReadString(name));
+            }
+            finally
+            {
+                ShareMemory.Release(name);
+            }
+        }
+
+        [Fact]
         public void SdkLogWritesTheDayFileAndInfoOnlyWithTheFlag()
         {
             string log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "PribedexSDK", "Log",
@@ -86,6 +103,7 @@ namespace PribedexSdk.Tests
             string id = Guid.NewGuid().ToString("N");
 
             SdkLog.WriteError("error {0}", id);
+            SdkLog.Write("brace {id} " + id);
             SdkLog.WriteInfo("info-off " + id);
             Directory.CreateDirectory(Path.GetDirectoryName(flag));
             File.WriteAllText(flag, "");
@@ -100,6 +118,7 @@ namespace PribedexSdk.Tests
 
             string text = File.ReadAllText(log);
             Assert.Contains("E[Pribedex SDK]error " + id, text);
+            Assert.Contains("[Pribedex SDK]brace {id} " + id, text);
             Assert.Contains("I[Pribedex SDK]info-on " + id, text);
             Assert.DoesNotContain("info-off " + id, text);
         }

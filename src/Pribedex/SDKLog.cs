@@ -61,10 +61,9 @@ namespace Pribedex {
 		// ログメッセージの生成
 		private static String MakeEntryString(String msg, params object[] args) {
 			String entry = "";
-			// With no arguments the message still goes through Format, so a literal brace in it
-			// throws.
+			// With no arguments the message is taken as it is, so a literal brace in it is kept.
 			if (args == null || args.Length == 0) {
-				entry = String.Format(msg);
+				entry = msg;
 			} else {
 				entry = String.Format(msg, args);
 			}
@@ -78,8 +77,8 @@ namespace Pribedex {
 
 		// ファイルへの指定文字列を書き込む。
 		private static void WriteFile(String str) {
-			// Every failure, including a bad format string or unwritable folder, is swallowed so
-			// logging never throws to the caller.
+			// Every failure in writing, such as an unwritable folder, is swallowed so logging
+			// never throws to the caller.
 			try {
 				// 今日の日付を取得
 				DateTime dt = DateTime.Now;

@@ -110,8 +110,8 @@ namespace Pribedex
                 var webReq = (HttpWebRequest)WebRequest.Create(serverUrl + "/runtime/applications/" + appId + "/latest-version");
                 webReq.Timeout = ServerTimeout;
                 webReq.Method = "GET";
-                HttpWebResponse myRes = (HttpWebResponse)webReq.GetResponse();
-                Stream resStream = myRes.GetResponseStream();
+                using HttpWebResponse myRes = (HttpWebResponse)webReq.GetResponse();
+                using Stream resStream = myRes.GetResponseStream();
                 var serializer = new DataContractJsonSerializer(typeof(ResultVersion));
                 var response = (ResultVersion)serializer.ReadObject(resStream);
                 // Status becomes Succeed only after the body has been parsed without an exception;

@@ -69,7 +69,7 @@ namespace bridavex
         static string FindServiceInstall(string appName)
         {
             string UninstKey = @"SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Uninstall";
-            Microsoft.Win32.RegistryKey parent = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(UninstKey, false);
+            using Microsoft.Win32.RegistryKey parent = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(UninstKey, false);
             if (parent == null)
             {
                 return null;
@@ -78,7 +78,7 @@ namespace bridavex
             string[] nameArr = parent.GetSubKeyNames();
             foreach (string tmpKey in nameArr)
             {
-                Microsoft.Win32.RegistryKey sub = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(UninstKey + "\\" + tmpKey, false);
+                using Microsoft.Win32.RegistryKey sub = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(UninstKey + "\\" + tmpKey, false);
                 if (sub.GetValue("DisplayName") != null && sub.GetValue("DisplayName").ToString() == appName)
                 {
                     return sub.GetValue("InstallLocation").ToString();
@@ -284,7 +284,10 @@ namespace bridavex
 
             PreparationUpdateWindow preparationUpdateWindow = new PreparationUpdateWindow(
                 runtime.DownloadPath, Path.Combine(tmpDir, tmpFolderName));
-            preparationUpdateWindow.ShowDialog();
+            if (preparationUpdateWindow.ShowDialog() != true)
+            {
+                return;
+            }
 
             string setupFilePath = Path.Combine(Path.Combine(tmpDir, tmpFolderName), runtime.SetupFilePath);
             string tmpFileName = Guid.NewGuid().ToString() + ".bat";
@@ -1758,8 +1761,9 @@ namespace bridavex
                     };
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Pribedex.SdkLog.WriteError(ex.Message);
             }
             return null;
         }

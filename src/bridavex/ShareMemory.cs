@@ -43,6 +43,8 @@ namespace bridavex
             // At 1024 bytes the limit is 512 UTF-16 characters.
             var utf16Bytes = str.ToUTF16Array(); // UTF16として書き込む
 
+            // The block is cleared first, so shorter text leaves nothing of a longer one before it.
+            accessor.WriteArray(0, new byte[MemorySize], 0, MemorySize);
             // 書き込みバッファ確認
             if (utf16Bytes.Length > MemorySize)
             {
@@ -58,8 +60,6 @@ namespace bridavex
             {
                 // バッファ内
                 accessor.Write(0, utf16Bytes.Length);
-                // Shorter text leaves older trailing bytes in place when a longer string was
-                // written before.
                 accessor.WriteArray(0, utf16Bytes, 0, utf16Bytes.Length);
             }
             accessor.Dispose();
@@ -88,8 +88,9 @@ namespace bridavex
             {
                 using (MemoryMappedFile mmf = MemoryMappedFile.OpenExisting(name))
                 {
-                    // Removing the stored handle drops the last reference created by Create,
-                    // letting the block be freed.
+                    // The handles stored by Create are disposed and removed, letting the block be
+                    // freed.
+                    _mmf.FindAll(x => x.Value == name).ForEach(x => x.Key.Dispose());
                     _mmf.RemoveAll(x => x.Value == name);
                     mmf.Dispose();
                     GC.Collect();

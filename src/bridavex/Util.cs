@@ -45,13 +45,13 @@ namespace bridavex
                 };
                 if (waitForExit)
                 {
-                    Process p = Process.Start(psi);
+                    using Process p = Process.Start(psi);
                     p.WaitForExit();
                     // Without waiting the result is always 0, not the child's exit code.
                     ExitCode = p.ExitCode;
                 }
                 else
-                    Process.Start(psi);
+                    Process.Start(psi)?.Dispose();
             }
             return ExitCode;
         }

@@ -69,17 +69,19 @@ namespace updater.Windows
         {
             progressBar.IsIndeterminate = true;
 
+            var prepared = e.Error == null && !e.Cancelled;
             try
             {
                 ZipFile.ExtractToDirectory(_zipFilePath, _installersPath);
             }
-            catch { }
+            catch { prepared = false; }
 
             File.Delete(_zipFilePath);
 
             progressBar.Value = 100;
             progressBar.IsIndeterminate = false;
 
+            DialogResult = prepared;
             Close();
         }
     }

@@ -240,13 +240,13 @@ namespace bridavex.Command
         }
 
         /// <summary>
-        /// The icenseToken argument is sent unchanged as LicenseToken.
+        /// The licenseToken argument is sent unchanged as LicenseToken.
         /// </summary>
-        internal static CommandResponseDeauthorization Deauthorization(string icenseToken)
+        internal static CommandResponseDeauthorization Deauthorization(string licenseToken)
         {
             try
             {
-                Send(JsonConvert.SerializeObject(new CommandRequestDeauthorization() { LicenseToken = icenseToken }), out string jsonString);
+                Send(JsonConvert.SerializeObject(new CommandRequestDeauthorization() { LicenseToken = licenseToken }), out string jsonString);
                 if (jsonString.Length > 0)
                 {
                     return JsonConvert.DeserializeObject<CommandResponseDeauthorization>(jsonString);
@@ -540,14 +540,14 @@ namespace bridavex.Command
         }
 
         /// <summary>
-        /// The icenseToken argument is sent as LicenseToken, and the runtime's verdict comes back
+        /// The licenseToken argument is sent as LicenseToken, and the runtime's verdict comes back
         /// in the response.
         /// </summary>
-        internal static CommandResponseCheckLicenseToken CheckLicenseToken(string icenseToken)
+        internal static CommandResponseCheckLicenseToken CheckLicenseToken(string licenseToken)
         {
             try
             {
-                Send(JsonConvert.SerializeObject(new CommandRequestCheckLicenseToken() { LicenseToken = icenseToken }), out string jsonString);
+                Send(JsonConvert.SerializeObject(new CommandRequestCheckLicenseToken() { LicenseToken = licenseToken }), out string jsonString);
                 if (jsonString.Length > 0)
                 {
                     return JsonConvert.DeserializeObject<CommandResponseCheckLicenseToken>(jsonString);

@@ -36,7 +36,7 @@ namespace updater.Windows
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void DownlordFile(object sender, EventArgs e)
+        private void DownloadFile(object sender, EventArgs e)
         {
             label.Content = "ファイルダウンロード中です。しばらくお待ちください。";
             progressBar.Value = 0;

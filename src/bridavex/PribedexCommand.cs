@@ -147,7 +147,7 @@ namespace bridavex
                 if (isInstall && !string.IsNullOrEmpty(serverUrl))
                 {
                     // ランタイムの最新情報を取得
-                    ResulttLatestVersion latestRuntime = GetLatestVersion("2", serverUrl);
+                    ResulttLatestVersion latestRuntime = GetLatestVersion(RuntimeInfo.RuntimeAppId, serverUrl);
                     if(latestRuntime.Status != ApiStatus.Succeed)
                     {
                         System.Windows.Forms.MessageBox.Show("ネットワーク接続に失敗したため、B-riteがダウンロードできませんでした。\n" +
@@ -176,9 +176,9 @@ namespace bridavex
             #region 失敗した場合で、PribedexRuntimeインストールチェック
                 // インストールされてない場合
                 // インストールされていて、サービス停止でブラウザ、トレイアイコンが準備されていない可能性もある。
-            string runtimeState = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonPrograms), "B-rite Runtime 3.lnk");
+            string runtimeStartPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonPrograms), "B-rite Runtime 3.lnk");
             Pribedex.SdkLog.WriteInfo("CheckPribedex 3:");
-            if (!File.Exists(runtimeState))
+            if (!File.Exists(runtimeStartPath))
             {
                 // インストールフォルダを取得する。
                 string installFolder = FindServiceInstall("B-rite Runtime3");
@@ -192,12 +192,12 @@ namespace bridavex
                 else
                 {
                     // サービスが停止されている可能性があるので、手動起動スクリプトを起動する。
-                    runtimeState = Path.Combine(installFolder, "manual_start.bat");
+                    runtimeStartPath = Path.Combine(installFolder, "manual_start.bat");
                 }
             }
             Pribedex.SdkLog.WriteInfo("CheckPribedex 4:");
             #region 手動でサービスを起動する
-            System.Diagnostics.Process.Start(runtimeState);
+            System.Diagnostics.Process.Start(runtimeStartPath);
             // 起動コマンド実行後からＢ－ｒｉｔｅランタイムが起動するまで少し時間がある。
             #endregion 手動でサービスを起動する
 
@@ -230,7 +230,7 @@ namespace bridavex
                 if (isInstall && !string.IsNullOrEmpty(serverUrl))
                 {
                     // ランタイムの最新情報を取得
-                    ResulttLatestVersion latestRuntime = GetLatestVersion("2", serverUrl);
+                    ResulttLatestVersion latestRuntime = GetLatestVersion(RuntimeInfo.RuntimeAppId, serverUrl);
                     if (latestRuntime.Status != ApiStatus.Succeed)
                     {
                         System.Windows.Forms.MessageBox.Show("ネットワーク接続に失敗したため、B-riteがダウンロードできませんでした。\n" +
@@ -658,23 +658,23 @@ namespace bridavex
                 }
             }
             // ログオンを行いトークンを取得する。
-            CommandResponseAuthentication resAauth = CommandUtil.Authentication(user, password, serverUrl, DeviceKey);
-            if (resAauth.Status == CommandStatus.Succeed)
+            CommandResponseAuthentication resAuth = CommandUtil.Authentication(user, password, serverUrl, DeviceKey);
+            if (resAuth.Status == CommandStatus.Succeed)
             {
-                authResult.Status = resAauth.Status;
+                authResult.Status = resAuth.Status;
 
                 // アクセストークン保持する
-                authResult.AccessToken = resAauth.Session.AccessToken;
-                authResult.AccessTokenExpired = resAauth.Session.ExpiresIn;
+                authResult.AccessToken = resAuth.Session.AccessToken;
+                authResult.AccessTokenExpired = resAuth.Session.ExpiresIn;
             }
             else
             {
                 if (ShowLoginErrorMessage)
                 {
-                    System.Windows.Forms.MessageBox.Show(resAauth.Message, "失敗", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                    System.Windows.Forms.MessageBox.Show(resAuth.Message, "失敗", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 }
 
-                authResult.Status = resAauth.Status;
+                authResult.Status = resAuth.Status;
             }
             return authResult;
         }
@@ -2365,14 +2365,14 @@ namespace bridavex
                         a.ApplicationId.Equals(appId, StringComparison.OrdinalIgnoreCase));
 
                     // ログオンユーザーのメタデータをセットする
-                    Dictionary<string, string> userMeatadata = new Dictionary<string, string>();
+                    Dictionary<string, string> userMetadata = new Dictionary<string, string>();
                     if (session.User.Metadata != null)
                     {
                         foreach (Metadata metadata in session.User.Metadata)
                         {
-                            if (!userMeatadata.ContainsKey(metadata.Key))
+                            if (!userMetadata.ContainsKey(metadata.Key))
                             {
-                                userMeatadata.Add(metadata.Key, metadata.Value);
+                                userMetadata.Add(metadata.Key, metadata.Value);
                             }
                         }
                     }
@@ -2397,7 +2397,7 @@ namespace bridavex
                     License.IsTrial = license.IsTrial;
                     License.BorrowTermDate = Util.ToDateString(license.BorrowEndAt);
                     License.TermDate = Util.ToDateString(license.LicenseEndAt);
-                    License.UserMeatadata = userMeatadata;
+                    License.UserMeatadata = userMetadata;
                     License.Status = resLicense.Status;
                     License.IsAutoAttach = license.IsAutoAttach;
                     License.PerpetualLicenseId = Util.StrToInt(license.PerpetualLicenseId, -1);
